@@ -8,7 +8,7 @@
  */
 using System;
 using System.Linq;
-using Harmony;
+using HarmonyLib;
 using RimWorld;
 using Verse;
 using UnityEngine;
@@ -21,7 +21,7 @@ namespace BBBodySupport
     {
         static BBBodyTypeSupportHarmony()
         {
-            HarmonyInstance harmonyInstance = HarmonyInstance.Create("BBBodySupport.BBBodyTypeSupportHarmony");
+            Harmony harmonyInstance = new Harmony("BBBodySupport.BBBodyTypeSupportHarmony");
             // PatchAll runs each nested [HarmonyPatch] class's Prepare and then TargetMethod to
             // pick what to patch.
             harmonyInstance.PatchAll(Assembly.GetExecutingAssembly());
