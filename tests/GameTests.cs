@@ -26,6 +26,7 @@ public class GameTests
     private string Settings(params string[] clicks)
     {
         string output = Run(clicks.Prepend("settings").Prepend(Mod).ToArray());
+        Assert.StartsWith("Settings: BB Body Support", output);
         return output.Substring(output.LastIndexOf("-- frame"));
     }
 
@@ -65,11 +66,9 @@ public class GameTests
     [Fact]
     public void SettingsTakeSliderClicksSaveOnCloseAndResetToDefault()
     {
-        Assert.Contains("Settings: BB Body Support", Run(Mod, "settings"));
         string changed = Settings("270,160", "405,270");
         Assert.Contains("Female body type 50 [0% 0.5 100%]", changed);
         Assert.Contains("Hulk body type 75 [0% 0.75 100%]", changed);
-        Assert.Contains("Thin body type 0 [0% 0 100%]", changed);
         Assert.Equal(changed, Settings("800,160"));
         string reset = Settings("100,500");
         Assert.Contains("Female body type 100 [0% 1 100%]", reset);

@@ -1,9 +1,5 @@
 // Stand-in for the game RimWorld, which is not rebuilt: the host's part as a short program.
-//   RimWorld -mod=DIR ... -savedatafolder=DIR [command]
-//   settings [X,Y ...]                          draw the mod settings window, one frame a click and one more
-//   pawn RACE GENDER BODYTYPE [child] [COUNT]   generate pawns and count their body types
-//   apparel BODYTYPE APPARELDEF [zombie]        look up an apparel graphic
-// With no command it prints the running mods, the bound [DefOf] fields and the patched methods.
+// RimWorld -mod=DIR ... -savedatafolder=DIR [settings X,Y ... | pawn ... | apparel ...] (see README)
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -60,10 +56,7 @@ namespace Verse
             }
         }
 
-        /// <summary>
-        /// The settings window of each mod that names a category: drawn once a click, each click
-        /// "X,Y" landing at that point of the window, and once more; closing it writes the settings.
-        /// </summary>
+        // Each click "X,Y" lands at that point of the window; closing the window writes the settings.
         private static void Settings(IEnumerable<string> clicks)
         {
             Rect window = new Rect(0f, 40f, 900f, 540f);
@@ -95,9 +88,6 @@ namespace Verse
             }
         }
 
-        /// <summary>
-        /// Asks the game's TryGetGraphicApparel, or Zombiefied's with "zombie", for an apparel's record.
-        /// </summary>
         private static void ApparelGraphic(string[] command)
         {
             Type getter = command.Contains("zombie") ? GenTypes.GetTypeInAnyAssembly("Zombiefied.ZombieGraphicSet") : typeof(ApparelGraphicRecordGetter);

@@ -65,9 +65,7 @@ namespace Verse
             return pawn;
         }
 
-        /// <summary>
-        /// The body type comes from the adulthood backstory, or the childhood one when there is none.
-        /// </summary>
+        // The adulthood backstory's body type, else the childhood one's.
         [MethodImpl(MethodImplOptions.NoInlining)]
         private static void GenerateBodyType(Pawn pawn)
         {
@@ -92,9 +90,7 @@ namespace Verse
 
     public static class Translator
     {
-        /// <summary>
-        /// There are no translations here, so a key stands for itself.
-        /// </summary>
+        // There are no translations: a key stands for itself.
         public static string Translate(this string key) => key;
     }
 
@@ -139,10 +135,7 @@ namespace Verse
         public static List<ModContentPack> RunningMods = new List<ModContentPack>();
         public static List<Mod> ModHandles = new List<Mod>();
 
-        /// <summary>
-        /// Loads each mod's assemblies, then every mod's defs, binds the [DefOf] classes, builds each
-        /// Mod subclass with its content pack and runs the [StaticConstructorOnStartup] classes.
-        /// </summary>
+        // Assemblies, then defs, [DefOf] binding, each Mod subclass, and [StaticConstructorOnStartup].
         public static void LoadAllActiveMods(IEnumerable<string> folders)
         {
             foreach (string folder in folders)
@@ -167,10 +160,7 @@ namespace Verse
         }
     }
 
-    /// <summary>
-    /// Reads defs from XML: the element name is the class, child elements are fields by name, lists
-    /// hold &lt;li&gt; items, and a def is referred to by its defName.
-    /// </summary>
+    // Def XML: the element name is the class, children are fields, lists hold <li>, defs go by defName.
     public static class DirectXmlLoader
     {
         public static Dictionary<string, Def> defs = new Dictionary<string, Def>();
@@ -185,7 +175,7 @@ namespace Verse
                 defs[def.defName] = def;
                 read.Add((def, node));
             }
-            // Fields are filled once every def exists, so that references find their def.
+            // Fields are filled once every def exists.
             foreach ((Def def, XElement node) in read)
             {
                 Fill(def, node);
@@ -248,9 +238,6 @@ namespace Verse
             Content = content;
         }
 
-        /// <summary>
-        /// Loads the settings from their file on first use; a missing file leaves the defaults.
-        /// </summary>
         public T GetSettings<T>() where T : ModSettings, new()
         {
             if (modSettings == null)
@@ -305,9 +292,6 @@ namespace Verse
         public static LoadSaveMode mode;
         public static XElement curNode;
 
-        /// <summary>
-        /// Runs the settings' ExposeData against one XML node, to save into it or load from it.
-        /// </summary>
         public static XElement Expose(LoadSaveMode newMode, XElement node, ModSettings settings)
         {
             mode = newMode;
@@ -334,10 +318,7 @@ namespace Verse
         }
     }
 
-    /// <summary>
-    /// Draws each widget as one printed line. A frame's click lands at a point of the window; a
-    /// widget takes it when the point lies inside its rect.
-    /// </summary>
+    // Each widget drawn prints a line; it takes the frame's click (a point of the window) in its rect.
     public static class Widgets
     {
         public static Vector2? click;
@@ -412,9 +393,6 @@ namespace Verse
 
     public static class ContentFinder<T> where T : class, new()
     {
-        /// <summary>
-        /// Finds &lt;mod folder&gt;/Textures/&lt;itemPath&gt;.png in any running mod.
-        /// </summary>
         public static T Get(string itemPath, bool reportFailure = true)
         {
             if (LoadedModManager.RunningMods.Any(m => File.Exists(Path.Combine(m.RootDir, "Textures", itemPath + ".png"))))
