@@ -249,9 +249,9 @@ namespace BBBodySupport
                         pawn.story.bodyType = BodyTypeDefOf.Male;
                     }
                 }
-                // Only races that list FemaleBB get the chance rolls. This runs after the step
-                // above, so a pawn just moved to Thin or Female can be rolled back to FemaleBB.
-                if (tmp)
+                // Only races that list FemaleBB get the chance rolls, and not a pawn that the step
+                // above just moved off FemaleBB.
+                else if (tmp)
                 {
                     if (pawn.gender == Gender.Female)
                     {

@@ -88,7 +88,6 @@ public class GameTests
     public void FemaleBBChildrenMoveToThinElseFemale()
     {
         Assert.Equal("Thin: 5", Pawns("BBRace", "Female", "FemaleBB", "child", "5"));
-        Settings("0,160");
         Assert.Equal("Female: 5", Pawns("NoThinRace", "Female", "FemaleBB", "child", "5"));
         Assert.Equal("FemaleBB: 5", Pawns("NoThinRace", "Female", "FemaleBB", "5"));
     }
