@@ -203,10 +203,10 @@ namespace BBBodySupport
                 // Pawns not of an alien race give null, which leaves every flag false and makes
                 // the rest of the method change nothing.
                 AlienRace.ThingDef_AlienRace alien = pawn.def as AlienRace.ThingDef_AlienRace;
-                bool tmp = false;
-                bool tmpThin = false;
-                bool tmpFemale = false;
-                bool tmpMale = false;
+                bool hasFemaleBB = false;
+                bool hasThin = false;
+                bool hasFemale = false;
+                bool hasMale = false;
                 // Each flag records whether the race lists FemaleBB, Thin, Female or Male among
                 // its body types.
                 if (alien != null && !alien.alienRace.generalSettings.alienPartGenerator.alienbodytypes.NullOrEmpty())
@@ -215,19 +215,19 @@ namespace BBBodySupport
                     {
                         if (bodyTypeDef == BBBodyTypeSupportDefof.FemaleBB)
                         {
-                            tmp = true;
+                            hasFemaleBB = true;
                         }
                         else if (bodyTypeDef == BodyTypeDefOf.Thin)
                         {
-                            tmpThin = true;
+                            hasThin = true;
                         }
                         else if (bodyTypeDef == BodyTypeDefOf.Female)
                         {
-                            tmpFemale = true;
+                            hasFemale = true;
                         }
                         else if (bodyTypeDef == BodyTypeDefOf.Male)
                         {
-                            tmpMale = true;
+                            hasMale = true;
                         }
                     }
                 }
@@ -236,22 +236,22 @@ namespace BBBodySupport
                 // apply, it keeps FemaleBB.
                 if (pawn.story.adulthood == null && pawn.story.bodyType == BBBodyTypeSupportDefof.FemaleBB)
                 {
-                    if (tmpThin)
+                    if (hasThin)
                     {
                         pawn.story.bodyType = BodyTypeDefOf.Thin;
                     }
-                    else if (tmpFemale && pawn.gender == Gender.Female)
+                    else if (hasFemale && pawn.gender == Gender.Female)
                     {
                         pawn.story.bodyType = BodyTypeDefOf.Female;
                     }
-                    else if (tmpMale && pawn.gender == Gender.Male)
+                    else if (hasMale && pawn.gender == Gender.Male)
                     {
                         pawn.story.bodyType = BodyTypeDefOf.Male;
                     }
                 }
                 // Only races that list FemaleBB get the chance rolls, and not a pawn that the step
                 // above just moved off FemaleBB.
-                else if (tmp)
+                else if (hasFemaleBB)
                 {
                     if (pawn.gender == Gender.Female)
                     {
