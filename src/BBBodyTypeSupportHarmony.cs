@@ -38,19 +38,19 @@ namespace BBBodySupport
 
             static bool Prepare()
             {
-                Type tmp = null;
+                Type detourType = null;
                 // Scans every loaded assembly of every running mod; if several match the name, the
                 // last one found wins.
                 foreach (Assembly tmpAssembly in LoadedModManager.RunningMods.SelectMany((ModContentPack rm) => rm.assemblies.loadedAssemblies))
                 {
                     if (tmpAssembly.GetName().Name == "GraphicApparelDetour")
                     {
-                        tmp = tmpAssembly.GetType("GraphicApparelDetour.ApparelGraphicRecordGetter");
+                        detourType = tmpAssembly.GetType("GraphicApparelDetour.ApparelGraphicRecordGetter");
                     }
                 }
-                if (tmp != null)
+                if (detourType != null)
                 {
-                    target = AccessTools.DeclaredMethod(tmp, "TryGetGraphicApparel");
+                    target = AccessTools.DeclaredMethod(detourType, "TryGetGraphicApparel");
                     if (target != null)
                     {
                         return true;
@@ -122,17 +122,17 @@ namespace BBBodySupport
             /// </summary>
             static bool Prepare()
             {
-                Type tmp = null;
+                Type zombieGraphicSetType = null;
                 foreach (Assembly tmpAssembly in LoadedModManager.RunningMods.SelectMany((ModContentPack rm) => rm.assemblies.loadedAssemblies))
                 {
                     if (tmpAssembly.GetName().Name == "Zombiefied")
                     {
-                        tmp = tmpAssembly.GetType("Zombiefied.ZombieGraphicSet");
+                        zombieGraphicSetType = tmpAssembly.GetType("Zombiefied.ZombieGraphicSet");
                     }
                 }
-                if (tmp != null)
+                if (zombieGraphicSetType != null)
                 {
-                    target = AccessTools.DeclaredMethod(tmp, "TryGetGraphicApparel");
+                    target = AccessTools.DeclaredMethod(zombieGraphicSetType, "TryGetGraphicApparel");
                     if (target != null)
                     {
                         return true;
