@@ -70,7 +70,7 @@ namespace BBBodySupport
             return new Rect
             {
                 x = 0.0f,
-                y = rowHeight * (float)row,
+                y = rowHeight * row,
                 width = rect.width / 5.0f * 3.0f,
                 height = rowHeight
             };
@@ -80,21 +80,21 @@ namespace BBBodySupport
 
         public static void DoSettingsWindowContents(Rect rect)
         {
-            float m = 28f;
+            float rowHeight = 28f;
             Widgets.BeginScrollView(rect, ref BBbodyOption.scrollPosition, rect, true);
-            Widgets.Label(BBbodyOption.GetRectPosition(rect, m, 2), "Set chance to spawn FemaleBB bodied Female Pawn");
+            Widgets.Label(BBbodyOption.GetRectPosition(rect, rowHeight, 2), "Set chance to spawn FemaleBB bodied Female Pawn");
             // The slider's return is written straight back each frame and rounded to steps of
             // 0.01. The label shows the current value × 100 and is built before being passed to
             // Translate.
-            BBbodyOption.femaleToBBChance = Widgets.HorizontalSlider(BBbodyOption.GetRectPosition(rect, m, 4), BBbodyOption.FemaleToBBChance, 0.0f, 1f, false, Translator.Translate("Chance to spawn FemaleBB instead of Female body type " + BBbodyOption.FemaleToBBChance * 100f), "0%", "100%", 0.01f);
-            BBbodyOption.thinToBBChance = Widgets.HorizontalSlider(BBbodyOption.GetRectPosition(rect, m, 6), BBbodyOption.ThinToBBChance, 0.0f, 1f, false, Translator.Translate("Chance to spawn FemaleBB instead of Thin body type " + BBbodyOption.ThinToBBChance * 100f), "0%", "100%", 0.01f);
-            BBbodyOption.hulkToBBChance = Widgets.HorizontalSlider(BBbodyOption.GetRectPosition(rect, m, 8), BBbodyOption.HulkToBBChance, 0.0f, 1f, false, Translator.Translate("Chance to spawn FemaleBB instead of Hulk body type " + BBbodyOption.HulkToBBChance * 100f), "0%", "100%", 0.01f);
-            BBbodyOption.fatToBBChance = Widgets.HorizontalSlider(BBbodyOption.GetRectPosition(rect, m, 10), BBbodyOption.FatToBBChance, 0.0f, 1f, false, Translator.Translate("Chance to spawn FemaleBB instead of Fat body type " + BBbodyOption.FatToBBChance * 100f), "0%", "100%", 0.01f);
-            Widgets.Label(BBbodyOption.GetRectPosition(rect, m, 12), "Only works on FemaleBB patched Race");
-            Widgets.Label(BBbodyOption.GetRectPosition(rect, m, 14), "If pawn is made to spawn as FemaleBB, this option doesn't work");
+            BBbodyOption.femaleToBBChance = Widgets.HorizontalSlider(BBbodyOption.GetRectPosition(rect, rowHeight, 4), BBbodyOption.FemaleToBBChance, 0.0f, 1f, false, Translator.Translate("Chance to spawn FemaleBB instead of Female body type " + BBbodyOption.FemaleToBBChance * 100f), "0%", "100%", 0.01f);
+            BBbodyOption.thinToBBChance = Widgets.HorizontalSlider(BBbodyOption.GetRectPosition(rect, rowHeight, 6), BBbodyOption.ThinToBBChance, 0.0f, 1f, false, Translator.Translate("Chance to spawn FemaleBB instead of Thin body type " + BBbodyOption.ThinToBBChance * 100f), "0%", "100%", 0.01f);
+            BBbodyOption.hulkToBBChance = Widgets.HorizontalSlider(BBbodyOption.GetRectPosition(rect, rowHeight, 8), BBbodyOption.HulkToBBChance, 0.0f, 1f, false, Translator.Translate("Chance to spawn FemaleBB instead of Hulk body type " + BBbodyOption.HulkToBBChance * 100f), "0%", "100%", 0.01f);
+            BBbodyOption.fatToBBChance = Widgets.HorizontalSlider(BBbodyOption.GetRectPosition(rect, rowHeight, 10), BBbodyOption.FatToBBChance, 0.0f, 1f, false, Translator.Translate("Chance to spawn FemaleBB instead of Fat body type " + BBbodyOption.FatToBBChance * 100f), "0%", "100%", 0.01f);
+            Widgets.Label(BBbodyOption.GetRectPosition(rect, rowHeight, 12), "Only works on FemaleBB patched Race");
+            Widgets.Label(BBbodyOption.GetRectPosition(rect, rowHeight, 14), "If pawn is made to spawn as FemaleBB, this option doesn't work");
             // ButtonText is true only on the frame of the click, so the reset below runs once per
             // click.
-            BBbodyOption.reset = Widgets.ButtonText(BBbodyOption.GetRectPosition(rect, m, 16), "Default", true, false, true);
+            BBbodyOption.reset = Widgets.ButtonText(BBbodyOption.GetRectPosition(rect, rowHeight, 16), "Default", true, false, true);
             if (BBbodyOption.reset)
             {
                 BBbodyOption.femaleToBBChance = 1;
